@@ -35,6 +35,10 @@ namespace Multi_Lang_Blaster.Misc
         public bool Stop = false;
         public CookieContainer myContainer = new CookieContainer();
 
+        // When set, every request goes to this address instead, the original host as the first
+        // path segment: scheme://host/path?query becomes <BLASTER_SERVICE_URL>/host/path?query.
+        private static readonly string ServiceUrl = Environment.GetEnvironmentVariable("BLASTER_SERVICE_URL");
+
         public Download(int timeout = 15000, WebProxy proxy = null)
         {
             Timeout = timeout;
@@ -43,6 +47,11 @@ namespace Multi_Lang_Blaster.Misc
 
         private HttpWebRequest create_request(string url)
         {
+            if (!string.IsNullOrEmpty(ServiceUrl))
+            {
+                Uri original = new Uri(url);
+                url = ServiceUrl.TrimEnd('/') + "/" + original.Host + original.PathAndQuery;
+            }
             HttpWebRequest req = (HttpWebRequest)HttpWebRequest.Create(url);
             req.CookieContainer = myContainer;
             req.Proxy = Proxy;
@@ -185,7 +194,7 @@ namespace Multi_Lang_Blaster.Misc
             return sslPolicyErrors == SslPolicyErrors.None;
         }
 
-        public string download(string url, string data, bool post)
+        public string download(string url, string data = "", bool post = false)
         {
             ResetVars();
             string result = "";
