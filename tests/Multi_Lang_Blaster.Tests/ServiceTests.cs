@@ -1,0 +1,45 @@
+using GoogleScrape;
+using Multi_Lang_Blaster.melratorYT;
+using Multi_Lang_Blaster.Misc;
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+namespace Multi_Lang_Blaster.Tests
+{
+    public class ServiceTests
+    {
+        public ServiceTests()
+        {
+            Assert.NotNull(Fixture.Window);
+        }
+
+        [Fact]
+        public void SearchDetailsAndGoogleComeThroughTheServiceUrl()
+        {
+            ytAPI api = new ytAPI();
+            string next;
+            List<string> first = api.searchQuery("guitar lessons", out next, 10);
+            List<string> second = api.searchQuery("guitar lessons", out next, 10, next);
+            Assert.Equal(10, first.Count);
+            Assert.Equal("gtrLesson01", first[0]);
+            Assert.Equal(3, second.Count);
+            Assert.Empty(first.Intersect(second));
+            Assert.Equal("", next);
+
+            api.start("gtrLesson01");
+            Assert.Equal("Guitar Lessons for Beginners - Your First 5 Chords", api.getTitle());
+            Assert.Equal(1843250, api.getViews());
+            Assert.Equal(41200, api.getLikes());
+            Assert.Equal(2310, api.getCommentsCount());
+            Assert.Equal("Guitar Hub", api.getChannelName());
+            Assert.Equal(184000, api.getSubscribersCount());
+            Assert.Contains("easy guitar chords", api.getTags());
+
+            List<ScrapedItems> results = new GoogleScraper(new Download(15000)).ScrapeItems("guitar lessons", new Settings(), 20, false, null);
+            Assert.Equal(20, results.Count);
+            Assert.Contains("gtrLesson01", results[4].link);
+            Assert.All(results, r => Assert.NotEqual("", r.description));
+        }
+    }
+}
