@@ -235,9 +235,6 @@ namespace Multi_Lang_Blaster
                 int seenThreads = 0;
 
                 int tmp_maxResults = maxResults;
-                // This local hides the public stop field, so setting the field does not end this
-                // loop.
-                bool stop = false;
 
                 done = new List<bool>();
 
@@ -256,11 +253,11 @@ namespace Multi_Lang_Blaster
                 ytAPI api = new ytAPI();
                 string token = "";
                 int step = 20;
-                // The loop runs at most 10 pages (i = 1, 21, ... 181). The token from searchQuery
-                // is never passed back, so every page may repeat the same first results.
+                // The loop runs at most 10 pages (i = 1, 21, ... 181), each asking for the page
+                // after the previous one.
                 for (int i = 1; i < 200; i += step)
                 {
-                    List<string> lista = api.searchQuery(keyword, out token, step);
+                    List<string> lista = api.searchQuery(keyword, out token, step, token);
                     for (int z = 0; z < lista.Count(); z++)
                     {
                         seenThreads++;
@@ -285,7 +282,7 @@ namespace Multi_Lang_Blaster
                     while (!FinishedThreads(done))
                         Thread.Sleep(300);
 
-                    if (stop)
+                    if (stop || token == "")
                         break;
                     // With maxResults of exactly 20 only one page is fetched; any other value
                     // fetches all pages.
@@ -688,8 +685,8 @@ namespace Multi_Lang_Blaster
         }
 
         /// <summary>
-        /// Spreads lista_fraze evenly between the start and end seconds in subtitle-style blocks.
-        /// An empty lista_fraze divides by zero. The built text is discarded and "" is returned.
+        /// Spreads lista_fraze evenly between the start and end seconds in subtitle-style blocks,
+        /// writes them to captionsFile and returns them. An empty lista_fraze divides by zero.
         /// </summary>
         public string generateCaptions(int startCaptions, int endCaptions, string captionsFile)
         {
@@ -714,7 +711,8 @@ namespace Multi_Lang_Blaster
                 start_cap_formatted = end_cap_formatted;
                 next_start += timpul;
             }
-            return "";
+            File.WriteAllText(captionsFile, holder);
+            return holder;
         }
 
         /// <summary>
@@ -1290,7 +1288,7 @@ namespace Multi_Lang_Blaster
                         }
                     }
                     sortedList = (from yt in listaCompetitors
-                                  orderby yt.partialMatchTags
+                                  orderby yt.partialMatchTagsNumar
                                   select yt).ToList();
                     sortedList.Reverse();
                     nr = 1;
@@ -1317,10 +1315,8 @@ namespace Multi_Lang_Blaster
                             break;
                         }
                     }
-                    // The age rank is computed from duration, the same ordering as the block
-                    // above, not from hoursVechimeVideo.
                     sortedList = (from yt in listaCompetitors
-                                  orderby yt.duration
+                                  orderby yt.hoursVechimeVideo
                                   select yt).ToList();
                     sortedList.Reverse();
                     nr = 1;
@@ -1370,8 +1366,7 @@ namespace Multi_Lang_Blaster
         }
 
         /// <summary>
-        /// Divides the sum by Count - 1, not Count. With the four values passed from calculMedii,
-        /// 10, 20, 30 and 40 give 100 / 3 = 33.
+        /// The mean: with the four values passed from calculMedii, 10, 20, 30 and 40 give 25.
         /// </summary>
         private int mediaAritmetica(List<int> list)
         {
@@ -1381,9 +1376,7 @@ namespace Multi_Lang_Blaster
             {
                 total += nr;
             }
-            // A single-element list divides by zero, giving infinity, and the int cast then
-            // produces an undefined value instead of an exception.
-            total /= (list.Count-1);
+            total /= list.Count;
 
             return (int)total;
 

@@ -52,8 +52,9 @@ namespace Multi_Lang_Blaster
 
                 string tokenFollowing = "";
                 string tokenAux = "";
+                bool found = false;
                 // Four pages of 50 (i = 1, 51, 101, 151) cover the top 200, each request passing
-                // the page token from the previous one.
+                // the page token from the previous one; paging stops when there is no next page.
                 for (int i = 1; i < 200; i += 50)
                 {
 
@@ -64,7 +65,6 @@ namespace Multi_Lang_Blaster
 
                     List<string> videos = api.searchQuery(vid.keyword, out tokenFollowing, 50, tokenAux);
 
-                    bool found = false;
                     foreach (string item in videos)
                     {
                         rank++;
@@ -74,16 +74,14 @@ namespace Multi_Lang_Blaster
                             break;
                         }
                     }
-                    if (found)
+                    if (found || tokenFollowing == "")
                         break;
 
                 }
                 try
                 {
-                    // When no match is found, rank equals the number of items counted, 200 if all
-                    // pages were full, so it exceeds searchMax - 1. A result count under 200
-                    // leaves a rank that is not a real position.
-                    if (rank > searchMax - 1)
+                    // Only a video found in the pages searched gets a rank.
+                    if (!found)
                     {
                         vid.oldRank = vid.rank;
                         vid.rank = "Not In Top " + searchMax;

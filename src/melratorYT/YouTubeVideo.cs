@@ -130,6 +130,8 @@ namespace Multi_Lang_Blaster.melratorYT
                     }
                 }
                 catch (Exception) { }
+                // Last, so that a failing related feed loses none of the fields above.
+                relatedVideos = api.relatedVideos(vidID);
             }
             catch (Exception exc)
             {
