@@ -29,6 +29,7 @@ namespace Multi_Lang_Blaster.Tests
             Assert.True(Directory.Exists(Path.Combine(Win.dir, "data", "Default", "Images")));
             Assert.True(Directory.Exists(Path.Combine(Win.dir, "logs")));
             File.Delete(settingsFile);
+            new Win();
         }
 
         [Fact]
