@@ -143,10 +143,16 @@ namespace Multi_Lang_Blaster
                 {
                 }
                 if (InvokeRequired)
-                    BeginInvoke(new Action(() => logList.Items.Add(line)));
+                    BeginInvoke(new Action(() => ShowLogLine(line)));
                 else
-                    logList.Items.Add(line);
+                    ShowLogLine(line);
             }
+        }
+
+        private void ShowLogLine(string line)
+        {
+            logList.Items.Add(line);
+            logList.TopIndex = logList.Items.Count - 1;
         }
 
         #region layout helpers
