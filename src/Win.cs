@@ -61,7 +61,7 @@ namespace Multi_Lang_Blaster
         private CheckBox keywordsBox = new CheckBox();
         private CheckBox competitorsBox = new CheckBox();
 
-        private List<Videos> videos = new List<Videos>();
+        internal List<Videos> videos = new List<Videos>();
         private TextBox linkBox = new TextBox();
         private TextBox videoKeywordBox = new TextBox();
         private TextBox noteBox = new TextBox();
@@ -254,9 +254,10 @@ namespace Multi_Lang_Blaster
         private void CheckVideos(object sender, EventArgs e)
         {
             checkButton.Enabled = false;
+            List<Videos> toCheck = videos.ToList();
             Background("check videos", () =>
             {
-                foreach (Videos vid in videos.ToList())
+                foreach (Videos vid in toCheck)
                     new ytFunctions().checkVideo(vid);
                 SaveVideos();
             }, () =>
@@ -329,11 +330,6 @@ namespace Multi_Lang_Blaster
                 log(ex.ToString(), "load videos", LogType.Error);
             }
             ShowVideos();
-        }
-
-        internal List<Videos> TrackedVideos
-        {
-            get { return videos; }
         }
 
         #endregion
@@ -535,31 +531,20 @@ namespace Multi_Lang_Blaster
         {
             TabPage page = AddTab("Settings");
             int y = 10;
-            foreach (var field in new KeyValuePair<string, Control>[] {
-                new KeyValuePair<string, Control>("Campaign", campaignBox),
-                new KeyValuePair<string, Control>("YouTube API key", apiKeyBox),
-                new KeyValuePair<string, Control>("Proxy IP", proxyIpBox),
-                new KeyValuePair<string, Control>("Proxy port", proxyPortBox),
-                new KeyValuePair<string, Control>("Proxy user", proxyUserBox),
-                new KeyValuePair<string, Control>("Proxy password", proxyPassBox) })
+            string[] labels = { "Campaign", "YouTube API key", "Proxy IP", "Proxy port", "Proxy user", "Proxy password" };
+            Control[] fields = { campaignBox, apiKeyBox, proxyIpBox, proxyPortBox, proxyUserBox, proxyPassBox };
+            for (int i = 0; i < fields.Length; i++, y += 30)
             {
-                Put(page, new Label(), 10, y + 3, 130, field.Key);
-                Put(page, field.Value, 150, y, 300);
-                y += 30;
+                Put(page, new Label(), 10, y + 3, 130, labels[i]);
+                Put(page, fields[i], 150, y, 300);
             }
             proxyPortBox.Maximum = 65535;
             proxyPassBox.UseSystemPasswordChar = true;
-            foreach (var check in new KeyValuePair<string, CheckBox>[] {
-                new KeyValuePair<string, CheckBox>("Use proxy", useProxyBox),
-                new KeyValuePair<string, CheckBox>("Generate safe (fewer phrases and tags)", safeBox),
-                new KeyValuePair<string, CheckBox>("Generate sentences from Google", googleSentencesBox),
-                new KeyValuePair<string, CheckBox>("Add related videos to the description", relatedBox),
-                new KeyValuePair<string, CheckBox>("Also generate keywords (a-y suggestions)", keywordsBox),
-                new KeyValuePair<string, CheckBox>("Also count competitors for suggestions", competitorsBox) })
-            {
-                Put(page, check.Value, 150, y, 400, check.Key);
-                y += 26;
-            }
+            string[] texts = { "Use proxy", "Generate safe (fewer phrases and tags)", "Generate sentences from Google",
+                "Add related videos to the description", "Also generate keywords (a-y suggestions)", "Also count competitors for suggestions" };
+            CheckBox[] checks = { useProxyBox, safeBox, googleSentencesBox, relatedBox, keywordsBox, competitorsBox };
+            for (int i = 0; i < checks.Length; i++, y += 26)
+                Put(page, checks[i], 150, y, 400, texts[i]);
             PutButton(page, 150, y + 10, 100, "Save", SaveSettings);
             ShowSettings();
         }

@@ -11,22 +11,22 @@ namespace Multi_Lang_Blaster.Tests
         [Fact]
         public void AddedVideosAndTheirTimelinesComeBackAtTheNextStart()
         {
-            win.TrackedVideos.Clear();
+            win.videos.Clear();
             Videos vid = new Videos("https://youtu.be/gtrLesson08", "guitar lessons", true, true, "mine");
             Assert.Equal("gtrLesson08", vid.ytID);
             Assert.Equal("https://www.youtube.com/watch?v=gtrLesson08", vid.videoLink);
             vid.listaTimeline.Add(new ytTimeline("7", "8", new System.DateTime(2026, 3, 7), 1200));
-            win.TrackedVideos.Add(vid);
+            win.videos.Add(vid);
             win.SaveVideos();
 
             win.LoadVideos();
 
-            Videos loaded = win.TrackedVideos.Single();
+            Videos loaded = win.videos.Single();
             Assert.Equal("mine", loaded.note);
             Assert.Equal("guitar lessons", loaded.keyword);
             Assert.Equal("3/7/2026", loaded.listaTimeline.Single().getChartDate());
             Assert.Equal(1200, loaded.listaTimeline.Single().views);
-            win.TrackedVideos.Clear();
+            win.videos.Clear();
             win.SaveVideos();
         }
 
