@@ -38,9 +38,10 @@ namespace Multi_Lang_Blaster.Tests
             Assert.True(File.Exists(Path.Combine(Win.dir, "data", "Default", "Images", "gtrLesson01.jpg")));
             // The mean of the four lowest view counts.
             Assert.Equal(((int)competitors.Select(v => (double)v.views).OrderBy(x => x).Take(4).Average()).ToString(), an.medieViews);
-            // The oldest video and the one with most partial matches in its tags rank first.
-            Assert.Equal(competitors.Max(v => v.hoursVechimeVideo), competitors.Single(v => v.nota.notaVechime == 2).hoursVechimeVideo);
-            Assert.Equal(competitors.Max(v => v.partialMatchTagsNumar), competitors.Single(v => v.nota.notaTags == 2).partialMatchTagsNumar);
+            // Age ranks go from the oldest video, tag ranks from the most partial matches in tags.
+            Assert.Equal(Enumerable.Range(2, 13), competitors.OrderByDescending(v => v.hoursVechimeVideo).Select(v => v.nota.notaVechime));
+            List<int> byTagRank = competitors.OrderBy(v => v.nota.notaTags).Select(v => v.partialMatchTagsNumar).ToList();
+            Assert.Equal(byTagRank.OrderByDescending(n => n), byTagRank);
         }
 
         [Fact]
