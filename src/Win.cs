@@ -99,8 +99,7 @@ namespace Multi_Lang_Blaster
             Settings saved = set.Load();
             if (saved != null)
                 set = saved;
-            PrepareFolders();
-            ytAPI.APIKEY = set.custom_api_key == "" ? ytAPI.def_api : set.custom_api_key;
+            ApplySettings();
 
             Text = "Multi Lang Blaster";
             Size = new Size(1200, 780);
@@ -119,10 +118,12 @@ namespace Multi_Lang_Blaster
         }
 
         /// <summary>
-        /// Creates data\campaign\Images and logs beside the exe.
+        /// Creates data\campaign\Images and logs beside the exe, and sets the API key: the custom
+        /// one, or the default when that is empty.
         /// </summary>
-        private void PrepareFolders()
+        private void ApplySettings()
         {
+            ytAPI.APIKEY = set.custom_api_key == "" ? ytAPI.def_api : set.custom_api_key;
             Directory.CreateDirectory(Path.Combine(dir, "data", SelectedCampaign, "Images"));
             Directory.CreateDirectory(Path.Combine(dir, "logs"));
         }
@@ -580,8 +581,7 @@ namespace Multi_Lang_Blaster
             set.also_generate_keywords = keywordsBox.Checked;
             set.also_generate_competitors = competitorsBox.Checked;
             set.Save();
-            ytAPI.APIKEY = set.custom_api_key == "" ? ytAPI.def_api : set.custom_api_key;
-            PrepareFolders();
+            ApplySettings();
             LoadVideos();
             log("Settings saved", "settings", LogType.Information);
         }
