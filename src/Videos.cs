@@ -133,9 +133,9 @@ namespace Multi_Lang_Blaster
                 this.note = nota;
                 id = 1;
 
-                // Assumes the ID is the 11 characters after the first '='; a link without that
-                // throws and is only logged, leaving ytID empty.
-                ytID = this.videoLink.Substring(this.videoLink.IndexOf('=') + 1, 11);
+                // The ID is the first 11 characters of the link's v query value; a link without
+                // one throws and is only logged, leaving ytID empty.
+                ytID = System.Web.HttpUtility.ParseQueryString(this.videoLink.Substring(this.videoLink.IndexOf('?') + 1))["v"].Substring(0, 11);
                 
             }
             catch (Exception er)

@@ -146,21 +146,21 @@ namespace Multi_Lang_Blaster
                 // Looks only at the top 20 Google results. A new Settings object is passed, so
                 // saved proxy values are not applied here.
                 List<ScrapedItems> results = g.ScrapeItems(vid.keyword, settings, 20, false, null);
+                // Both are found anew on each check: a video not in these results is not in the
+                // top 20.
+                vid.keywordHasVideoOnGoogle = false;
+                vid.oldGoogleRank = vid.googleRank;
+                vid.googleRank = "Not in top 20";
 
                 //now find rank
                 for (int i = 0; i < results.Count; i++)
                 {
-                    // keywordHasVideoOnGoogle is set only to true here and never reset in this
-                    // method.
                     if (results[i].link.Contains("youtube"))
                     {
                         vid.keywordHasVideoOnGoogle = true;
                     }
                     if (results[i].link.Contains(vid.ytID))
                     {
-                        // googleRank keeps its previous value when the video is not found in the
-                        // results.
-                        vid.oldGoogleRank = vid.googleRank;
                         vid.googleRank = (i + 1).ToString();
                         break;
                     }

@@ -15,6 +15,9 @@ namespace Multi_Lang_Blaster.Tests
             Videos vid = new Videos("https://youtu.be/gtrLesson08", "guitar lessons", true, true, "mine");
             Assert.Equal("gtrLesson08", vid.ytID);
             Assert.Equal("https://www.youtube.com/watch?v=gtrLesson08", vid.videoLink);
+            // The ID is the v value wherever it stands, and a link without one gives none.
+            Assert.Equal("gtrLesson08", new Videos("https://www.youtube.com/watch?feature=share&v=gtrLesson08", "guitar lessons", true, true).ytID);
+            Assert.Equal("", new Videos("https://www.youtube.com/gtrLesson08", "guitar lessons", true, true).ytID);
             vid.listaTimeline.Add(new ytTimeline("7", "8", new System.DateTime(2026, 3, 7), 1200));
             win.videos.Add(vid);
             win.SaveVideos();
@@ -51,10 +54,14 @@ namespace Multi_Lang_Blaster.Tests
         public void AVideoAbsentFromTheResultsIsNotInTheTop()
         {
             Videos vid = new Videos("https://www.youtube.com/watch?v=healthyBf01", "guitar lessons", true, true);
+            // As left by an earlier check that found it on Google.
+            vid.googleRank = "3";
             new ytFunctions().checkVideo(vid);
             Assert.Equal("Not In Top 200", vid.rank);
             Assert.Equal("Not in top", vid.topRank);
             Assert.Equal("Not in top 20", vid.googleRank);
+            Assert.Equal("3", vid.oldGoogleRank);
+            Assert.Equal("Not in top 20", vid.listaTimeline.Single().googleRank);
         }
     }
 }
