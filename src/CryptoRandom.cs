@@ -26,9 +26,15 @@ namespace Multi_Lang_Blaster
 
         public override Int32 Next()
         {
-            _rng.GetBytes(_uint32Buffer);
-            // Masking the sign bit keeps the result in 0..Int32.MaxValue, as Random.Next requires.
-            return BitConverter.ToInt32(_uint32Buffer, 0) & 0x7FFFFFFF;
+            Int32 result;
+            // Masking the sign bit keeps the result in 0..Int32.MaxValue, and Int32.MaxValue itself
+            // is redrawn, as Random.Next returns values below it.
+            do
+            {
+                _rng.GetBytes(_uint32Buffer);
+                result = BitConverter.ToInt32(_uint32Buffer, 0) & 0x7FFFFFFF;
+            } while (result == Int32.MaxValue);
+            return result;
         }
 
         public override Int32 Next(Int32 maxValue)
@@ -43,7 +49,7 @@ namespace Multi_Lang_Blaster
             if (minValue == maxValue) return minValue;
             // Computed after widening the result to Int64; an Int32 difference such as MaxValue
             // minus MinValue overflows before the cast.
-            Int64 diff = maxValue - minValue;
+            Int64 diff = (Int64)maxValue - minValue;
             while (true)
             {
                 _rng.GetBytes(_uint32Buffer);

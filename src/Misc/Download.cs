@@ -138,7 +138,7 @@ namespace Multi_Lang_Blaster.Misc
                 using (HttpWebResponse Response = (HttpWebResponse)req.GetResponse())
                     using (Stream stream = Response.GetResponseStream())
                     {
-                        using (FileStream fs = new FileStream(file, FileMode.OpenOrCreate))
+                        using (FileStream fs = new FileStream(file, FileMode.Create))
                         {
                             byte[] buffer = new byte[10000];
                             int last_proc = 0;
@@ -151,7 +151,8 @@ namespace Multi_Lang_Blaster.Misc
                                 fs.Write(buffer, 0, bytesRead);
                                 totalread += buffer.Length;
 
-                                int prc = (int)(100 * (fs.Length) / Response.ContentLength);
+                                // Without a known, non-zero length there is no share to report.
+                                int prc = Response.ContentLength > 0 ? (int)(100 * (fs.Length) / Response.ContentLength) : last_proc;
                                 if (prc != last_proc)
                                 {
                                     last_proc = prc;
@@ -229,9 +230,10 @@ namespace Multi_Lang_Blaster.Misc
                 {
                     byte[] PostDataBytes = ASCIIEncoding.UTF8.GetBytes(data);
                     req.ContentLength = PostDataBytes.Length;
-                    Stream ReqStream = req.GetRequestStream();
-                    ReqStream.Write(PostDataBytes, 0, PostDataBytes.Length);
-                    ReqStream.Close();
+                    using (Stream ReqStream = req.GetRequestStream())
+                    {
+                        ReqStream.Write(PostDataBytes, 0, PostDataBytes.Length);
+                    }
                 }
 
                 using (HttpWebResponse Response = (HttpWebResponse)req.GetResponse())
@@ -394,6 +396,8 @@ namespace Multi_Lang_Blaster.Misc
                 }
                 catch (WebException ex)
                 {
+                    // A time-out or an unknown host brings no response: the outer catch keeps it.
+                    if (ex.Response == null) throw;
                     using (StreamReader reader = new StreamReader(ex.Response.GetResponseStream()))
                     {
                         this.Error = reader.ReadToEnd();
@@ -411,12 +415,12 @@ namespace Multi_Lang_Blaster.Misc
 
         private string GetContentType(string fileName)
         {
-            string ContentType = "application/octetstream";
+            string ContentType = "application/octet-stream";
 
             string fileExtension = System.IO.Path.GetExtension(fileName).ToLower();
-            Microsoft.Win32.RegistryKey registryKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(fileExtension);
-            if (registryKey != null && registryKey.GetValue("Content Type") != null)
-                ContentType = registryKey.GetValue("Content Type").ToString();
+            using (Microsoft.Win32.RegistryKey registryKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(fileExtension))
+                if (registryKey != null && registryKey.GetValue("Content Type") != null)
+                    ContentType = registryKey.GetValue("Content Type").ToString();
             return ContentType;
 
         }

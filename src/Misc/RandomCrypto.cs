@@ -13,9 +13,9 @@ namespace Multi_Lang_Blaster.Misc
         public static int NextInt(int min, int max)
         {
             // Each call seeds a fresh Random from four cryptographic bytes.
-            var rng = new RNGCryptoServiceProvider();
             var buffer = new byte[4];
-            rng.GetBytes(buffer);
+            using (var rng = new RNGCryptoServiceProvider())
+                rng.GetBytes(buffer);
             int result = BitConverter.ToInt32(buffer, 0);
 
             // Returns min when min equals max; throws when min exceeds max.

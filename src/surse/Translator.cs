@@ -63,10 +63,10 @@ namespace Multi_Lang_Blaster.surse
                 MatchCollection phrasesList = Regex.Matches(xxx, @"\?_nkw\=(.*?)\&amp\;", RegexOptions.Singleline);
                 foreach (Match phraseMatch in phrasesList) {
                     string text = Multi_Lang_Blaster.Misc.StripHtml.StripHTML(phraseMatch.Groups[1].Value);
-                    // The phrase is URL-encoded inside an HTML attribute, so query escaping is
-                    // undone first and entities second.
-                    text = HttpUtility.UrlDecode(text);
+                    // The phrase is URL-encoded inside an HTML attribute, so entities are undone
+                    // first and query escaping second.
                     text = HttpUtility.HtmlDecode(text);
+                    text = HttpUtility.UrlDecode(text);
                     Module0.Itemz itm = new Module0.Itemz(text, "EBay");
                     if (!items.Contains(itm))
                         items.Add(itm);
@@ -86,11 +86,14 @@ namespace Multi_Lang_Blaster.surse
             
                 string xxx = dd.download("https://translate.google.com/m?sl=" + original_language + "&tl="+to_language+"&ie=UTF-8&q=" + HttpUtility.UrlEncode(keyword));
                 try {
-                    // If either marker is missing, the throw leaves xxx as cut so far, and the
-                    // regex below runs on that text.
+                    // If either marker is missing, Substring throws; the error is logged and the
+                    // translation comes back empty.
                     xxx = xxx.Substring(xxx.IndexOf("</form>"));
                     xxx = xxx.Substring(xxx.IndexOf("</div>"));
-                } catch (Exception) { }
+                } catch (Exception e) {
+                    Win.wn.log(e.ToString(), "GetTranslation", Win.LogType.Warning);
+                    return result;
+                }
 
                 // Takes the text of the first div after the cut. This is an empty string when
                 // nothing matches.

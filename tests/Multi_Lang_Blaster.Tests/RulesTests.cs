@@ -69,6 +69,13 @@ namespace Multi_Lang_Blaster.Tests
         }
 
         [Fact]
+        public void CryptoRandomSpansTheWholeInt32Range()
+        {
+            CryptoRandom random = new CryptoRandom();
+            Assert.True(Enumerable.Range(0, 20).Select(i => random.Next(int.MinValue, int.MaxValue)).Distinct().Count() > 1);
+        }
+
+        [Fact]
         public void OreDateTimeReadsBothFormsAndMarksTheRestVeryOld()
         {
             DateTime then = DateTime.Now.AddDays(-10);

@@ -2,6 +2,7 @@ using GoogleScrape;
 using Multi_Lang_Blaster.melratorYT;
 using Multi_Lang_Blaster.Misc;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -40,6 +41,20 @@ namespace Multi_Lang_Blaster.Tests
             Assert.Equal(20, results.Count);
             Assert.Contains("gtrLesson01", results[4].link);
             Assert.All(results, r => Assert.NotEqual("", r.description));
+        }
+
+        [Fact]
+        public void DownloadFileReplacesAnOlderFileAndTakesAnEmptyBody()
+        {
+            string file = Path.Combine(Win.dir, "logs", "download.jpg");
+            File.WriteAllBytes(file, new byte[100000]);
+            Assert.Equal("good", new Download(15000).download_file("http://i.ytimg.com/vi/gtrLesson01/mqdefault.jpg", "", false, file));
+            byte[] jpeg = File.ReadAllBytes(file);
+            // A JPEG ends with FF D9, with nothing of the older file after it.
+            Assert.Equal(new byte[] { 0xFF, 0xD9 }, jpeg.Skip(jpeg.Length - 2));
+
+            Assert.Equal("good", new Download(15000).download_file("https://clients1.google.com/generate_204", "", false, file));
+            Assert.Empty(File.ReadAllBytes(file));
         }
     }
 }
