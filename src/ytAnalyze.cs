@@ -79,8 +79,8 @@ namespace Multi_Lang_Blaster
         public List<ytVideo> start(string keyword, string videoId, int maxResults, bool getSearches = false)
         {
             // Clearing first keeps results from an earlier run on the same instance from mixing
-            // in. suggestedTags and the averages are not cleared, so suggestedTags keeps growing
-            // across runs.
+            // in. The averages are not cleared.
+            suggestedTags = "";
             titles.Clear();
             lista_fraze.Clear();
             posibleKeywords.Clear();
@@ -284,9 +284,8 @@ namespace Multi_Lang_Blaster
 
                     if (stop || token == "")
                         break;
-                    // With maxResults of exactly 20 only one page is fetched; any other value
-                    // fetches all pages.
-                    if (maxResults == 20)
+                    // Pages are fetched until they cover maxResults: 20 takes one page, 40 two.
+                    if (i + step > maxResults)
                         break;
                 }
 
@@ -410,10 +409,10 @@ namespace Multi_Lang_Blaster
                 }
             }
 
-            // Sorted ascending by occurance, so the rarest tags come first both in suggestedTags
-            // and in generateTags.
+            // Sorted by descending occurance, so the most popular tags come first both in
+            // suggestedTags and in generateTags.
             var sortedListt = (from t in posibleTags
-                               orderby t.occurance
+                               orderby t.occurance descending
                                select t).ToList();
             posibleTags = sortedListt;
 
@@ -816,9 +815,8 @@ namespace Multi_Lang_Blaster
                     mlt *= 2;
                 }
 
-                // Compares against the lowercased search term while ky.keyword keeps its case, so
-                // uppercase keywords miss this bonus.
-                if (ky.keyword.Contains(kwd.ToLower()))
+                // Compares both lowercased, so the case of either does not matter.
+                if (ky.keyword.ToLower().Contains(kwd.ToLower()))
                 {
                     ky.nota += 5;
                     mlt *= 2;
@@ -1125,7 +1123,7 @@ namespace Multi_Lang_Blaster
 
         /// <summary>
         /// Fetches autocomplete suggestions for the keyword. When recursiv is set it also fetches
-        /// the keyword followed by each letter a-y; i == 96 stands for the bare keyword. Without
+        /// the keyword followed by each letter a-z; i == 96 stands for the bare keyword. Without
         /// recursiv only the bare keyword is queried.
         /// </summary>
         private List<melratorKeyword> getYTSuggestions(string keyword, bool recursiv = false)
@@ -1136,16 +1134,15 @@ namespace Multi_Lang_Blaster
                 appDownloader.Proxy = Win.wn.@set.GetProxy();
                 appDownloader.Referer = @"https://www.youtube.com/";
                 appDownloader.download(@"https://clients1.google.com/generate_204");
-                for (int i = 96; i < 122; i++)
+                for (int i = 96; i <= 122; i++)
                 {
                     string mchar = "";
                         if (!(i == 96))
                     mchar = " " + ((char)i).ToString();
                     try
                     { 
-                        // The keyword goes into the query string without URL encoding, so spaces
-                        // and symbols are passed as they are.
-                        string response = appDownloader.download("https://clients1.google.com/complete/search?client=youtube&hl=en&gl=en&gs_rn=23&gs_ri=youtube&ds=yt&cp=" + (keyword.Length + mchar.Length) + "&gs_id=n&q=" + keyword + mchar + "&callback=google.sbox.p50");
+                        // The keyword and letter are URL-encoded into the query string.
+                        string response = appDownloader.download("https://clients1.google.com/complete/search?client=youtube&hl=en&gl=en&gs_rn=23&gs_ri=youtube&ds=yt&cp=" + (keyword.Length + mchar.Length) + "&gs_id=n&q=" + HttpUtility.UrlEncode(keyword + mchar) + "&callback=google.sbox.p50");
 
 
                         // Keeps the text between the first "[[" and the first "{" after it; every
@@ -1339,9 +1336,8 @@ namespace Multi_Lang_Blaster
         }
 
         /// <summary>
-        /// Geometric mean of the values via base-2 logs, halved at the end. Values of zero or below
-        /// count as 1 so the logarithm stays defined. Example: 4 and 16 give logs 2 and 4, mean 3,
-        /// 2^3 = 8, result 4.
+        /// Geometric mean of the values via base-2 logs. Values of zero or below count as 1 so the
+        /// logarithm stays defined. Example: 4 and 16 give logs 2 and 4, mean 3, 2^3 = 8.
         /// </summary>
         private int medieGeometrica(List<int> list)
         {
@@ -1362,7 +1358,7 @@ namespace Multi_Lang_Blaster
                 magicNumber *= (1.0 / (double)list.Count);
                 magicNumarr = Math.Pow(2, magicNumber);
             }
-            return ((int)magicNumarr) / 2;
+            return (int)magicNumarr;
         }
 
         /// <summary>
@@ -1482,6 +1478,7 @@ namespace Multi_Lang_Blaster
             catch (Exception ex)
             {
                 erroRR = true;
+                Win.wn.log(ex.ToString(), "Save YTAnalyze", Win.LogType.Error);
             }
             if (!erroRR)
             {

@@ -105,7 +105,8 @@ namespace Multi_Lang_Blaster.Misc
                                         {
                                             if (k != 0)
                                             {
-                                                for (int count = 0; count < k; count++)
+                                                // The text's first word has no word before it.
+                                                for (int count = 0; count < k && count < i; count++)
                                                 {
                                                     longtail = longtail + " " + sTitle[i - (count + 1)];
                                                 }
@@ -151,8 +152,9 @@ namespace Multi_Lang_Blaster.Misc
                                     else
                                     {
                                         // More than three unmatched title words after the last hit
-                                        // drops the partial phrase and ends this pass.
-                                        if (i - indexCurent > 3)
+                                        // drops the partial phrase and ends this pass; before the
+                                        // first hit there is no gap.
+                                        if (longtail != "" && i - indexCurent > 3)
                                         {
                                             j = k;
                                             i = indexCurent;
@@ -162,6 +164,9 @@ namespace Multi_Lang_Blaster.Misc
                                     }
                                 }
                             }
+                            // The next pass starts afresh, at its own keyword word.
+                            j = k;
+                            longtail = "";
                         }
                     }
                 }
@@ -204,6 +209,7 @@ namespace Multi_Lang_Blaster.Misc
                     // with an earlier match are tried too.
                     for (int delIndex = 0; delIndex < 6; delIndex++)
                     {
+                        eofParti = false;
                         for (int parteIndex = delIndex; parteIndex < parti.Length; parteIndex++)
                         {
                             string phrase = "";
@@ -253,11 +259,12 @@ namespace Multi_Lang_Blaster.Misc
                                     delMatches = delMatches + ", " + phrase;
                                 }
                                 // Moves past the matched window so its words are not reused by the
-                                // next window in this pass.
-                                parteIndex = i;
+                                // next window in this pass; the loop's increment then starts that
+                                // window at the first word after it.
+                                parteIndex = i - 1;
                             }
-                            // The flag stays set once raised, so every later offset pass stops at
-                            // its first window.
+                            // The flag ends this offset pass once a window reaches the text's last
+                            // word.
                             if (eofParti)
                             {
                                 break;

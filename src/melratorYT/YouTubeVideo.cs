@@ -91,11 +91,11 @@ namespace Multi_Lang_Blaster.melratorYT
                     catch (Exception) { }
                     try
                     {
-                        // The title is lowercased before matching, while tags and description are
-                        // matched with their original case.
+                        // The title and the keyword are lowercased before matching, while tags and
+                        // description are matched with their original case.
                         title = title.ToLower();
-                        if (title.Contains(keyword))
-                            keywordInTitle = new Regex(Regex.Escape(keyword)).Matches(title).Count;
+                        if (title.Contains(keyword.ToLower()))
+                            keywordInTitle = new Regex(Regex.Escape(keyword.ToLower())).Matches(title).Count;
                     }
                     catch (Exception) { }
                     try

@@ -56,5 +56,11 @@ namespace Multi_Lang_Blaster.melratorYT
                 return false;
             }
         }
+
+        // Equal phrases hash alike, so hash sets, dictionaries and Distinct find them.
+        public override int GetHashCode()
+        {
+            return fraza == null ? 0 : fraza.GetHashCode();
+        }
     }
 }

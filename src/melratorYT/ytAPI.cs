@@ -95,7 +95,7 @@ namespace Multi_Lang_Blaster.melratorYT {
             List<string> list = new List<string>();
 
             try {
-                string url = "https://gdata.youtube.com/feeds/api/videos?q=" + keyword + "&orderby=relevance&max-results=" + maxResults + "&start-index=" + startIndex;
+                string url = "https://gdata.youtube.com/feeds/api/videos?q=" + System.Web.HttpUtility.UrlEncode(keyword) + "&orderby=relevance&max-results=" + maxResults + "&start-index=" + startIndex;
                
                 string res = dd.download(url);
                 XElement x = XElement.Parse(res);

@@ -35,6 +35,12 @@ namespace Multi_Lang_Blaster.Tests
             Assert.All(competitors, v => Assert.NotEqual("", v.channelName));
             Assert.Contains(an.posibleKeywords, k => k.keyword == "guitar lessons for beginners" && k.nota > 0);
             Assert.Contains("easy guitar chords", an.suggestedTags);
+            // The most popular tags come first.
+            Dictionary<string, int> tagCounts = competitors.SelectMany(v => v.tags.Split(',')).GroupBy(t => t.Trim()).ToDictionary(g => g.Key, g => g.Count());
+            List<int> byTag = an.suggestedTags.Split(new[] { ", " }, System.StringSplitOptions.RemoveEmptyEntries).Select(t => tagCounts[t]).ToList();
+            Assert.Equal(byTag.OrderByDescending(n => n), byTag);
+            // A keyword typed with capitals still finds itself in the (lowercased) title.
+            Assert.Equal(1, new ytVideo("gtrLesson01", "Guitar Lessons", 1).keywordInTitle);
             Assert.True(File.Exists(Path.Combine(Win.dir, "data", "Default", "Images", "gtrLesson01.jpg")));
             // The mean of the four lowest view counts.
             Assert.Equal(((int)competitors.Select(v => (double)v.views).OrderBy(x => x).Take(4).Average()).ToString(), an.medieViews);
@@ -64,15 +70,15 @@ namespace Multi_Lang_Blaster.Tests
             an.getDescriptionList();
             string file = Path.Combine(Win.dir, "data", "Default", "guitar lessons.srt");
 
-            string captions = an.generateCaptions(10, 70, file);
+            string captions = an.generateCaptions(10, 100, file);
 
             int blocks = an.lista_fraze.Count;
             Assert.True(blocks > 1);
             Assert.Equal(captions, File.ReadAllText(file));
             Assert.StartsWith("1\r\n00:00:10 --> ", captions);
             Assert.Contains(blocks + "\r\n", captions);
-            int end = 10 + blocks * (60 / blocks);
-            Assert.InRange(end, 61, 70);
+            int end = 10 + blocks * (90 / blocks);
+            Assert.InRange(end, 61, 100);
             Assert.EndsWith(" --> 00:01:" + (end - 60).ToString("00") + "\r\n" + an.lista_fraze.Last().Fraza + "\r\n\r\n", captions);
         }
 

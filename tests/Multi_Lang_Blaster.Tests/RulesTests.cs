@@ -41,6 +41,26 @@ namespace Multi_Lang_Blaster.Tests
             Assert.Contains(melratorKeyword.SourceType.FromCompetitors, phrase.source);
             // The last sentence holding the phrase is kept.
             Assert.Contains(phrase.fraze, f => f.Fraza.Contains("play guitar chords for beginners tonight"));
+            Assert.Single(new[] { new melratorFraza("Play guitar."), new melratorFraza("Play guitar.") }.Distinct());
+
+            // Each of the six offset passes finds the phrase, then the word-by-word pass each word.
+            kd.Contains("one two three four five six seven guitar chords end", "guitar chords", new List<melratorKeyword>(), out count);
+            Assert.Equal(8, count);
+        }
+
+        [Fact]
+        public void LongTailsAreFoundFromTheTextsStartToItsEnd()
+        {
+            keywordDistance kd = new keywordDistance();
+            List<melratorKeyword> found = new List<melratorKeyword>();
+            // The second pass, from the keyword's second word, matches the text's first word.
+            string text = "guitar chords for beginners";
+            kd.longTailKeyrod(text.Split(' '), new[] { "easy", "guitar", "chords" }, text, found);
+            // The keyword's first word comes after more than three other words.
+            text = "play many songs every night with guitar easy chords";
+            kd.longTailKeyrod(text.Split(' '), new[] { "guitar", "chords" }, text, found);
+
+            Assert.Equal(new[] { "guitar chords", "guitar easy chords", "easy chords" }, found.Select(k => k.keyword));
         }
 
         [Fact]
