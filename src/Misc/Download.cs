@@ -67,7 +67,7 @@ namespace Multi_Lang_Blaster.Misc
         }
              
 
-        public static string makeit(string strString)
+        public static string Encrypt(string strString)
         {
             System.Security.Cryptography.DESCryptoServiceProvider desCrypt = new System.Security.Cryptography.DESCryptoServiceProvider();
             desCrypt.Key = Encoding.UTF8.GetBytes("CHANGEME");
@@ -78,7 +78,7 @@ namespace Multi_Lang_Blaster.Misc
             return Convert.ToBase64String(desEncrypt.TransformFinalBlock(dataByteArray, 0, dataByteArray.Length));
         }
 
-        public static string dontmakeit(string strString)
+        public static string Decrypt(string strString)
         {
             System.Security.Cryptography.DESCryptoServiceProvider desCrypt = new System.Security.Cryptography.DESCryptoServiceProvider();
             desCrypt.Key = Encoding.UTF8.GetBytes("CHANGEME");
@@ -299,13 +299,13 @@ namespace Multi_Lang_Blaster.Misc
                 string boundary = "----------------------------" +
                     DateTime.Now.Ticks.ToString("x");
 
-                HttpWebRequest httpWebRequest2 = create_request(url); 
+                HttpWebRequest request = create_request(url); 
 
-                httpWebRequest2.ContentType = "multipart/form-data; boundary=" + boundary;
-                httpWebRequest2.Method = "POST";
-                httpWebRequest2.KeepAlive = true;
-                httpWebRequest2.Timeout = 998889999;
-                httpWebRequest2.ReadWriteTimeout = 998999899;
+                request.ContentType = "multipart/form-data; boundary=" + boundary;
+                request.Method = "POST";
+                request.KeepAlive = true;
+                request.Timeout = 998889999;
+                request.ReadWriteTimeout = 998999899;
 
                 Stream memStream = new MemoryStream();
 
@@ -343,9 +343,9 @@ namespace Multi_Lang_Blaster.Misc
                 using (FileStream fileStream = new FileStream(files, FileMode.Open, FileAccess.Read))
                 {
 
-                    httpWebRequest2.ContentLength = tempBuffer.Length + b2.Length + fileStream.Length;
+                    request.ContentLength = tempBuffer.Length + b2.Length + fileStream.Length;
 
-                    using (Stream requestStream = httpWebRequest2.GetRequestStream())
+                    using (Stream requestStream = request.GetRequestStream())
                     {
                         requestStream.WriteTimeout = 998999899;
                         requestStream.Write(tempBuffer, 0, tempBuffer.Length);
@@ -380,16 +380,16 @@ namespace Multi_Lang_Blaster.Misc
                 }
                 try
                 {
-                    using (WebResponse webResponse2 = httpWebRequest2.GetResponse())
+                    using (WebResponse webResponse = request.GetResponse())
                     {
-                        using (System.IO.Stream stream8 = webResponse2.GetResponseStream())
+                        using (System.IO.Stream responseStream = webResponse.GetResponseStream())
                         {
-                            stream8.ReadTimeout = Timeout;
-                            stream8.WriteTimeout = Timeout;
+                            responseStream.ReadTimeout = Timeout;
+                            responseStream.WriteTimeout = Timeout;
 
-                            using (StreamReader stmrdr = new StreamReader(stream8))
+                            using (StreamReader responseReader = new StreamReader(responseStream))
                             {
-                                response = stmrdr.ReadToEnd();
+                                response = responseReader.ReadToEnd();
                             }
                         }
                     }
