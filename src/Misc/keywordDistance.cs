@@ -65,7 +65,7 @@ namespace Multi_Lang_Blaster.Misc
         /// Finds title phrases that contain the keyword words in order, possibly with other words
         /// between, and adds or updates them in posibleKeywords.
         /// </summary>
-        public void longTailKeyrod(string[] sTitle, string[] sKeyword, string text, List<melratorKeyword> posibleKeywords)
+        public void longTailKeyword(string[] sTitle, string[] sKeyword, string text, List<melratorKeyword> posibleKeywords)
         {
             if (sKeyword.Length > 1)
             {
@@ -88,7 +88,7 @@ namespace Multi_Lang_Blaster.Misc
                                     longtail += " " + sTitle[i];
                                 // Keyword prepositions are stepped over, so they need not appear
                                 // in the title.
-                                if (isPrepoxitie(sKeyword[j]))
+                                if (isPrepozitie(sKeyword[j]))
                                 {
                                     if (j + 1 < sKeyword.Length)
                                     {
@@ -97,7 +97,7 @@ namespace Multi_Lang_Blaster.Misc
                                 }
                                 // Title prepositions never match and never trigger the gap check
                                 // below.
-                                if (!isPrepoxitie(sTitle[i]))
+                                if (!isPrepozitie(sTitle[i]))
                                 {
                                     if (calculate(sKeyword[j], sTitle[i], 0.8))
                                     {
@@ -204,7 +204,7 @@ namespace Multi_Lang_Blaster.Misc
                 #region Overall Match
                 if (!isTags)
                 {
-                    longTailKeyrod(parti, cauta, text, posibleKeywords);
+                    longTailKeyword(parti, cauta, text, posibleKeywords);
                     // Repeats the window scan from six starting offsets so windows not aligned
                     // with an earlier match are tried too.
                     for (int delIndex = 0; delIndex < 6; delIndex++)
@@ -221,7 +221,7 @@ namespace Multi_Lang_Blaster.Misc
                             {
                                 // The text's last word is never put in a window; reaching it marks
                                 // the end of the text.
-                                if (i + 1 < parti.Length) { if (isPrepoxitie(parti[i])) { toMach++; } phrase = phrase + " " + (parti[i]); }
+                                if (i + 1 < parti.Length) { if (isPrepozitie(parti[i])) { toMach++; } phrase = phrase + " " + (parti[i]); }
                                 else
                                 {
                                     eofParti = true;
@@ -548,7 +548,7 @@ namespace Multi_Lang_Blaster.Misc
         }
 
 
-        private bool isPrepoxitie(string word)
+        private bool isPrepozitie(string word)
         {
             foreach (string pre in prepozitii)
             {

@@ -55,10 +55,10 @@ namespace Multi_Lang_Blaster.Tests
             List<melratorKeyword> found = new List<melratorKeyword>();
             // The second pass, from the keyword's second word, matches the text's first word.
             string text = "guitar chords for beginners";
-            kd.longTailKeyrod(text.Split(' '), new[] { "easy", "guitar", "chords" }, text, found);
+            kd.longTailKeyword(text.Split(' '), new[] { "easy", "guitar", "chords" }, text, found);
             // The keyword's first word comes after more than three other words.
             text = "play many songs every night with guitar easy chords";
-            kd.longTailKeyrod(text.Split(' '), new[] { "guitar", "chords" }, text, found);
+            kd.longTailKeyword(text.Split(' '), new[] { "guitar", "chords" }, text, found);
 
             Assert.Equal(new[] { "guitar chords", "guitar easy chords", "easy chords" }, found.Select(k => k.keyword));
         }
