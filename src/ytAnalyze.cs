@@ -205,7 +205,7 @@ namespace Multi_Lang_Blaster
         /// </summary>
         bool analizaTitluPtRelated(string keyword, string titlu)
         {
-            bool dain = false;
+            bool found = false;
 
             keyword = keyword.ToLower();
             titlu = titlu.ToLower();
@@ -214,12 +214,12 @@ namespace Multi_Lang_Blaster
             {
                 if (titlu.Contains(keywordsplit[i]))
                 {
-                    dain = true;
+                    found = true;
                     break;
                 }
             }
 
-            return dain;
+            return found;
         }
 
 
@@ -232,7 +232,7 @@ namespace Multi_Lang_Blaster
             if (eChangeStatus!=null)this.eChangeStatus("Gathering competitors");
             try
             {
-                int seenThreads = 0;
+                int videosSeen = 0;
 
                 int tmp_maxResults = maxResults;
 
@@ -260,7 +260,7 @@ namespace Multi_Lang_Blaster
                     List<string> lista = api.searchQuery(keyword, out token, step, token);
                     for (int z = 0; z < lista.Count(); z++)
                     {
-                        seenThreads++;
+                        videosSeen++;
                         int ind = -1;
                         // Polls every 300 ms until a slot frees up; a worker that never returns
                         // would block here forever.
@@ -271,9 +271,9 @@ namespace Multi_Lang_Blaster
                         done[ind] = false;
                         // The loop variables are copied so each lambda captures its own values and
                         // not the last ones.
-                        int tmpInd = seenThreads;
+                        int rank = videosSeen;
                         int ii = z;
-                        Thread t = new Thread(new ThreadStart(() => functieThread(lista[ii], keyword, tmpInd, ind)));
+                        Thread t = new Thread(new ThreadStart(() => functieThread(lista[ii], keyword, rank, ind)));
                         t.IsBackground = true;
                         t.Start();
                     }
@@ -411,10 +411,10 @@ namespace Multi_Lang_Blaster
 
             // Sorted by descending occurance, so the most popular tags come first both in
             // suggestedTags and in generateTags.
-            var sortedListt = (from t in posibleTags
-                               orderby t.occurance descending
-                               select t).ToList();
-            posibleTags = sortedListt;
+            var sortedTags = (from t in posibleTags
+                              orderby t.occurance descending
+                              select t).ToList();
+            posibleTags = sortedTags;
 
             foreach (melratorKeyword t in posibleTags)
             {
@@ -520,14 +520,14 @@ namespace Multi_Lang_Blaster
 
             foreach (melratorKeyword keyw in keywordsSorted)
             {
-                List<melratorFraza> frazelands = (from e in keyw.fraze
+                List<melratorFraza> sortedFraze = (from e in keyw.fraze
                                              orderby e.Fraza.Length
                                              select e).ToList();
-                frazelands.Reverse();
+                sortedFraze.Reverse();
 
                 bool added = false;
                 lista_fraze.Add(new frazeDescriptie(keyw.keyword, keyw.keyword, true));
-                foreach (melratorFraza fraza in frazelands)
+                foreach (melratorFraza fraza in sortedFraze)
                 {
                     if (fraza.Fraza.Length > keyw.keyword.Length + 10)
                     {
@@ -557,9 +557,9 @@ namespace Multi_Lang_Blaster
             List<string> frazele_folosite = new List<string>();
             string descriere = keyword + " - ";
             keywordDistance check_dist = new keywordDistance();
-            Download dow = new Download(15000);
-            dow.Proxy = Win.wn.@set.GetProxy();
-            for (int gg = 0; gg < 3; gg++)
+            Download download = new Download(15000);
+            download.Proxy = Win.wn.set.GetProxy();
+            for (int pass = 0; pass < 3; pass++)
             {
                 if (stop)
                     break;
@@ -586,7 +586,7 @@ namespace Multi_Lang_Blaster
                             {
                                 if (eChangeStatus != null)
                                     this.eChangeStatus("Google phrases " + (i + 1));
-                                List<melratorFraza> listaExtraFraze = getGooglePhrases(posibleKeywords[i].keyword, dow);
+                                List<melratorFraza> listaExtraFraze = getGooglePhrases(posibleKeywords[i].keyword, download);
                                 // getGooglePhrases returns null on failure, which reaches addFraza
                                 // as is.
                                 posibleKeywords[i].addFraza(listaExtraFraze);
@@ -608,9 +608,9 @@ namespace Multi_Lang_Blaster
                         if (posibleKeywords[i].keyword != frazaDeInclus)
                         {
                             bool gasit = true;
-                            foreach (string frazss in frazele_folosite)
+                            foreach (string frazaFolosita in frazele_folosite)
                             {
-                                if (frazss == frazaDeInclus)
+                                if (frazaFolosita == frazaDeInclus)
                                 {
                                     gasit = false;
                                     break;
@@ -620,7 +620,7 @@ namespace Multi_Lang_Blaster
                             {
                                 if ((descriere + frazaDeInclus).Length < maxDescriptionLegth)
                                 {
-                                    if (Win.wn.@set.generate_safe)
+                                    if (Win.wn.set.generate_safe)
                                     {
                                         // In safe mode at most three phrases are used. The break
                                         // only ends the current pass, so later passes hit it again
@@ -669,7 +669,7 @@ namespace Multi_Lang_Blaster
             for (int i = 0; i < posibleTags.Count; i++)
             {
                 holder += posibleTags[i].keyword + ", ";
-                if (Win.wn.@set.generate_safe)
+                if (Win.wn.set.generate_safe)
                 {
                     if (i > 5)
                     {
@@ -962,9 +962,9 @@ namespace Multi_Lang_Blaster
         /// list add is locked, because List is not thread-safe. The slot is freed last, so
         /// FinishedThreads only turns true after the add.
         /// </summary>
-        public void functieThread(string videoId, string keyword, int tmpInd, int threadIndex)
+        public void functieThread(string videoId, string keyword, int rank, int threadIndex)
         {
-            ytVideo video = new ytVideo(videoId, keyword, tmpInd);
+            ytVideo video = new ytVideo(videoId, keyword, rank);
             lock (listaCompetitors)
             {
                 listaCompetitors.Add(video);
@@ -979,15 +979,15 @@ namespace Multi_Lang_Blaster
         /// </summary>
         public static int WhatThread(List<Boolean> done)
         {
-            int noDon = -1;
+            int freeSlot = -1;
             for (int i = 0; i < done.Count; i++)
                 if (done[i])
                 {
-                    noDon = i;
+                    freeSlot = i;
                     break;
                 }
 
-            return noDon;
+            return freeSlot;
         }
 
         /// <summary>
@@ -1015,7 +1015,7 @@ namespace Multi_Lang_Blaster
         /// 30 characters that contain the keyword, each scored 10. Returns null if the scrape
         /// itself throws.
         /// </summary>
-        public List<melratorFraza> getGooglePhrases(string keyword, Download dad)
+        public List<melratorFraza> getGooglePhrases(string keyword, Download download)
         {
             try
             {
@@ -1023,9 +1023,9 @@ namespace Multi_Lang_Blaster
 
                 keywordDistance dist = new keywordDistance();
                 string[] keywordSplit = keyword.ToLower().Split(' ');
-                GoogleScrape.GoogleScraper googleWebScrapper = new GoogleScrape.GoogleScraper(dad);
+                GoogleScrape.GoogleScraper googleWebScrapper = new GoogleScrape.GoogleScraper(download);
                 List<GoogleScrape.ScrapedItems> list = googleWebScrapper.ScrapeItems(
-                    keyword, Win.wn.@set, 20, true, this);
+                    keyword, Win.wn.set, 20, true, this);
 
                 foreach (GoogleScrape.ScrapedItems item in list)
                 {
@@ -1131,7 +1131,7 @@ namespace Multi_Lang_Blaster
             List<melratorKeyword> sugList = new List<melratorKeyword>();
             
                 Download appDownloader = new Download(15000);
-                appDownloader.Proxy = Win.wn.@set.GetProxy();
+                appDownloader.Proxy = Win.wn.set.GetProxy();
                 appDownloader.Referer = @"https://www.youtube.com/";
                 appDownloader.download(@"https://clients1.google.com/generate_204");
                 for (int i = 96; i <= 122; i++)
@@ -1341,24 +1341,24 @@ namespace Multi_Lang_Blaster
         /// </summary>
         private int medieGeometrica(List<int> list)
         {
-            double magicNumarr = -1;
+            double mean = -1;
             // Both passes compute the same value from the same list; only the last one is kept.
-            for (int magg = 0; magg < 2; magg++)
+            for (int pass = 0; pass < 2; pass++)
             {
-                double magicNumber = 0.0;
+                double logMean = 0.0;
                 foreach (int nr in list)
                 {
                     int number = nr;
                     if (number <= 0) number = 1;
                     double mlog2 = Math.Log((double)number, 2);
-                    magicNumber += mlog2;
+                    logMean += mlog2;
                 }
                 // An empty list divides by zero count, giving NaN; the cast to int below then
                 // yields an undefined integer rather than throwing.
-                magicNumber *= (1.0 / (double)list.Count);
-                magicNumarr = Math.Pow(2, magicNumber);
+                logMean *= (1.0 / (double)list.Count);
+                mean = Math.Pow(2, logMean);
             }
-            return (int)magicNumarr;
+            return (int)mean;
         }
 
         /// <summary>
@@ -1466,7 +1466,7 @@ namespace Multi_Lang_Blaster
         /// </summary>
         public void Save(string where)
         {
-            bool erroRR = false;
+            bool failed = false;
             try
             {
                 XmlSerializer xsr = new XmlSerializer(this.GetType());
@@ -1477,10 +1477,10 @@ namespace Multi_Lang_Blaster
             }
             catch (Exception ex)
             {
-                erroRR = true;
+                failed = true;
                 Win.wn.log(ex.ToString(), "Save YTAnalyze", Win.LogType.Error);
             }
-            if (!erroRR)
+            if (!failed)
             {
                 try
                 {
@@ -1502,9 +1502,9 @@ namespace Multi_Lang_Blaster
             try
             {
                 XmlSerializer xsr = new XmlSerializer(typeof(ytAnalyze));
-                using (System.IO.TextReader tw = new System.IO.StreamReader(Win.dir + @"data\" + Win.wn.SelectedCampaign + @"\" + where))
+                using (System.IO.TextReader reader = new System.IO.StreamReader(Win.dir + @"data\" + Win.wn.SelectedCampaign + @"\" + where))
                 {
-                    ytAnalyze deserializat = (ytAnalyze)xsr.Deserialize(tw);
+                    ytAnalyze deserializat = (ytAnalyze)xsr.Deserialize(reader);
                     return deserializat;
                 }
             }
