@@ -22,9 +22,9 @@ namespace Multi_Lang_Blaster.surse
             Misc.Download dd = new Misc.Download(15000);
             
             try {
-                string xxx = dd.download("http://completion.amazon.com/search/complete?search-alias=aps&client=amazon-search-ui&mkt=1&q="+HttpUtility.UrlEncode(main_keyword),"");
+                string response = dd.download("http://completion.amazon.com/search/complete?search-alias=aps&client=amazon-search-ui&mkt=1&q="+HttpUtility.UrlEncode(main_keyword),"");
                 Newtonsoft.Json.JsonSerializer serializer = new Newtonsoft.Json.JsonSerializer();
-                dynamic json=Newtonsoft.Json.JsonConvert.DeserializeObject(xxx);
+                dynamic json=Newtonsoft.Json.JsonConvert.DeserializeObject(response);
                 // The completion response is a JSON array, and its second element holds the
                 // suggestion strings.
                 foreach (var k in json[1]){
@@ -52,15 +52,15 @@ namespace Multi_Lang_Blaster.surse
             Misc.Download dd = new Misc.Download(15000);
             
             try {
-                 string xxx = dd.download("https://www.ebay.com/sch/i.html?_nkw=" + HttpUtility.UrlEncode(main_keyword));
+                 string response = dd.download("https://www.ebay.com/sch/i.html?_nkw=" + HttpUtility.UrlEncode(main_keyword));
                
                 // If the marker or the closing div is missing, IndexOf gives -1 and Substring
                 // throws. The catch logs it, so the list comes back empty.
-                xxx = xxx.Substring(xxx.IndexOf("s-answer-region-above-river"));
-                xxx = xxx.Substring(0, xxx.IndexOf("</div>"));
+                response = response.Substring(response.IndexOf("s-answer-region-above-river"));
+                response = response.Substring(0, response.IndexOf("</div>"));
                 // Each related-search link carries its phrase in the _nkw query value, which ends
                 // at the HTML-escaped ampersand.
-                MatchCollection phrasesList = Regex.Matches(xxx, @"\?_nkw\=(.*?)\&amp\;", RegexOptions.Singleline);
+                MatchCollection phrasesList = Regex.Matches(response, @"\?_nkw\=(.*?)\&amp\;", RegexOptions.Singleline);
                 foreach (Match phraseMatch in phrasesList) {
                     string text = Multi_Lang_Blaster.Misc.StripHtml.StripHTML(phraseMatch.Groups[1].Value);
                     // The phrase is URL-encoded inside an HTML attribute, so entities are undone
@@ -84,12 +84,12 @@ namespace Multi_Lang_Blaster.surse
             Misc.Download dd = new Misc.Download(15000);
             
             
-                string xxx = dd.download("https://translate.google.com/m?sl=" + original_language + "&tl="+to_language+"&ie=UTF-8&q=" + HttpUtility.UrlEncode(keyword));
+                string response = dd.download("https://translate.google.com/m?sl=" + original_language + "&tl="+to_language+"&ie=UTF-8&q=" + HttpUtility.UrlEncode(keyword));
                 try {
                     // If either marker is missing, Substring throws; the error is logged and the
                     // translation comes back empty.
-                    xxx = xxx.Substring(xxx.IndexOf("</form>"));
-                    xxx = xxx.Substring(xxx.IndexOf("</div>"));
+                    response = response.Substring(response.IndexOf("</form>"));
+                    response = response.Substring(response.IndexOf("</div>"));
                 } catch (Exception e) {
                     Win.wn.log(e.ToString(), "GetTranslation", Win.LogType.Warning);
                     return result;
@@ -97,7 +97,7 @@ namespace Multi_Lang_Blaster.surse
 
                 // Takes the text of the first div after the cut. This is an empty string when
                 // nothing matches.
-                result = System.Text.RegularExpressions.Regex.Match(xxx, @">\<div.*?\>(.*?)\<").Groups[1].Value;
+                result = System.Text.RegularExpressions.Regex.Match(response, @">\<div.*?\>(.*?)\<").Groups[1].Value;
             
             return result;
         }
