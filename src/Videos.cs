@@ -38,7 +38,7 @@ namespace Multi_Lang_Blaster
                 int days = ((int)time.TotalHours / 24);
                 if (days > 30)
                 {
-                    return ((int)(days/30)).ToString()+" months ago";
+                    return (days/30).ToString()+" months ago";
                 }
                 else
                 {

@@ -130,7 +130,6 @@ namespace Multi_Lang_Blaster
 
 
 
-                string lastPage = "";
                 try
                 {
                     System.IO.File.WriteAllText("logs/getcompetitors.txt", rsp + "----\r\n\r\n" + appDownloader.Error + "----");
@@ -233,8 +232,6 @@ namespace Multi_Lang_Blaster
             try
             {
                 int videosSeen = 0;
-
-                int tmp_maxResults = maxResults;
 
                 done = new List<bool>();
 
@@ -395,7 +392,6 @@ namespace Multi_Lang_Blaster
                         {
                             if (posibleTags.Contains(tmp))
                             {
-                                int pozz = posibleTags.IndexOf(tmp);
                                 posibleTags[posibleTags.IndexOf(tmp)].occurance++;
                             }
                             else
@@ -556,7 +552,6 @@ namespace Multi_Lang_Blaster
 
             List<string> frazele_folosite = new List<string>();
             string descriere = keyword + " - ";
-            keywordDistance check_dist = new keywordDistance();
             Download download = new Download(15000);
             download.Proxy = Win.wn.set.GetProxy();
             for (int pass = 0; pass < 3; pass++)
@@ -752,7 +747,6 @@ namespace Multi_Lang_Blaster
             {
                 if (posibleKeywords.Contains(kwd))
                 {
-                    int pozz = posibleKeywords.IndexOf(kwd);
                     posibleKeywords[posibleKeywords.IndexOf(kwd)].occurance++;
                     posibleKeywords[posibleKeywords.IndexOf(kwd)].addFraza(kwd.fraze);
                     posibleKeywords[posibleKeywords.IndexOf(kwd)].addSource(kwd.source);
@@ -785,7 +779,6 @@ namespace Multi_Lang_Blaster
         /// </summary>
         private void calculareNotaKeywords(string kwd)
         {
-            keywordDistance dist = new keywordDistance();
             string[] originalKeyword = keywordDistance.melratorSplit(kwd.ToLower(), 1);
             foreach (melratorKeyword ky in posibleKeywords)
             {
@@ -1021,7 +1014,6 @@ namespace Multi_Lang_Blaster
             {
                 List<melratorFraza> listaF = new List<melratorFraza>();
 
-                keywordDistance dist = new keywordDistance();
                 string[] keywordSplit = keyword.ToLower().Split(' ');
                 GoogleScrape.GoogleScraper googleWebScrapper = new GoogleScrape.GoogleScraper(download);
                 List<GoogleScrape.ScrapedItems> list = googleWebScrapper.ScrapeItems(
@@ -1350,12 +1342,12 @@ namespace Multi_Lang_Blaster
                 {
                     int number = nr;
                     if (number <= 0) number = 1;
-                    double mlog2 = Math.Log((double)number, 2);
+                    double mlog2 = Math.Log(number, 2);
                     logMean += mlog2;
                 }
                 // An empty list divides by zero count, giving NaN; the cast to int below then
                 // yields an undefined integer rather than throwing.
-                logMean *= (1.0 / (double)list.Count);
+                logMean *= (1.0 / list.Count);
                 mean = Math.Pow(2, logMean);
             }
             return (int)mean;
@@ -1504,8 +1496,7 @@ namespace Multi_Lang_Blaster
                 XmlSerializer xsr = new XmlSerializer(typeof(ytAnalyze));
                 using (System.IO.TextReader reader = new System.IO.StreamReader(Win.dir + @"data\" + Win.wn.SelectedCampaign + @"\" + where))
                 {
-                    ytAnalyze deserializat = (ytAnalyze)xsr.Deserialize(reader);
-                    return deserializat;
+                    return (ytAnalyze)xsr.Deserialize(reader);
                 }
             }
             catch (Exception ex)

@@ -48,7 +48,7 @@ namespace Multi_Lang_Blaster
                 // Overrides the 100 above; the later "Not In Top" text uses this value.
                 searchMax = 200; // subscribers
 
-                Multi_Lang_Blaster.melratorYT.ytAPI api = new Multi_Lang_Blaster.melratorYT.ytAPI();
+                ytAPI api = new ytAPI();
 
                 string tokenFollowing = "";
                 string tokenAux = "";
@@ -118,7 +118,7 @@ namespace Multi_Lang_Blaster
         {
             Win.wn.log("Checking video details for " + vid.title, "", Win.LogType.Information);
             //now check video details
-            Multi_Lang_Blaster.melratorYT.ytAPI api = new melratorYT.ytAPI();
+            ytAPI api = new ytAPI();
             api.start(vid.ytID);
 
 
@@ -140,8 +140,7 @@ namespace Multi_Lang_Blaster
             {
                 //Now google
                 Download download = new Download(15000, null);
-                GoogleScraper g;
-                g = new GoogleScraper(download);
+                GoogleScraper g = new GoogleScraper(download);
                 Settings settings = new Settings();
                 // Looks only at the top 20 Google results. A new Settings object is passed, so
                 // saved proxy values are not applied here.

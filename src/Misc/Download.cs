@@ -143,13 +143,11 @@ namespace Multi_Lang_Blaster.Misc
                             byte[] buffer = new byte[10000];
                             int last_proc = 0;
                             int bytesRead = 0;
-                            int totalread = 1;
 
                             do
                             {
                                 bytesRead = stream.Read(buffer, 0, buffer.Length);
                                 fs.Write(buffer, 0, bytesRead);
-                                totalread += buffer.Length;
 
                                 // Without a known, non-zero length there is no share to report.
                                 int prc = Response.ContentLength > 0 ? (int)(100 * (fs.Length) / Response.ContentLength) : last_proc;

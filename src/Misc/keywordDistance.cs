@@ -129,7 +129,6 @@ namespace Multi_Lang_Blaster.Misc
                                             // again.
                                             if (posibleKeywords.Contains(keyword))
                                             {
-                                                int ind = posibleKeywords.IndexOf(keyword);
                                                 posibleKeywords[posibleKeywords.IndexOf(keyword)].occurance++;
                                                 posibleKeywords[posibleKeywords.IndexOf(keyword)].addFraza(phraseExtractor(longtail, text));
                                                 posibleKeywords[posibleKeywords.IndexOf(keyword)].addSource(keyword.source);
@@ -238,7 +237,6 @@ namespace Multi_Lang_Blaster.Misc
                                 keywordNew.addSource(melratorKeyword.SourceType.FromCompetitors);
                                 if (posibleKeywords.Contains(keywordNew))
                                 {
-                                    int ind = posibleKeywords.IndexOf(keywordNew);
                                     posibleKeywords[posibleKeywords.IndexOf(keywordNew)].occurance++;
                                     posibleKeywords[posibleKeywords.IndexOf(keywordNew)].addFraza(phraseExtractor(phrase, text));
                                     posibleKeywords[posibleKeywords.IndexOf(keywordNew)].addSource(keywordNew.source);
@@ -403,8 +401,7 @@ namespace Multi_Lang_Blaster.Misc
         {
             try
             {
-                string[] wordsArray = null;
-                wordsArray = text.Split(delimiters_keep_digits, StringSplitOptions.RemoveEmptyEntries);
+                string[] wordsArray = text.Split(delimiters_keep_digits, StringSplitOptions.RemoveEmptyEntries);
 
                 var words = new List<string>();
 
@@ -528,7 +525,6 @@ namespace Multi_Lang_Blaster.Misc
             {
                 var wordsCount = ToStrIntDict(words);
                 wordsCount = ListWordsByFreq(wordsCount, SortOrder.Descending);
-                StringBuilder output = new StringBuilder(wordsCount.Count * 9);
                 foreach (var kvp in wordsCount)
                 {
                     var word = kvp.Key;
@@ -628,9 +624,6 @@ namespace Multi_Lang_Blaster.Misc
 
             }
             phraseN = phraseN.Trim();
-            if (phraseN != phrase)
-            {
-            }
             return phraseN;
         }
     }

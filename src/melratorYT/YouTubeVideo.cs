@@ -456,7 +456,7 @@ namespace Multi_Lang_Blaster.melratorYT
                 {
                     foreach (melratorFraza frazes in fraze)
                     {
-                        ret += "<>" + frazes.Fraza + "---->" + frazes.occurance + "-->" + frazes.notaGoogle; ;
+                        ret += "<>" + frazes.Fraza + "---->" + frazes.occurance + "-->" + frazes.notaGoogle;
                     }
                 }
                 catch (Exception)

@@ -55,7 +55,6 @@ namespace Multi_Lang_Blaster.melratorYT {
                     File.WriteAllText("logs/apiresults.txt", res + "-----" + dd.Error + "------------");
                 }catch(Exception) { }
              
-                Newtonsoft.Json.JsonSerializer serializer = new Newtonsoft.Json.JsonSerializer();
                 // When the download reports an error, the Error text is parsed in place of the
                 // body.
                 if (dd.Error != "") res = dd.Error;
@@ -175,7 +174,6 @@ namespace Multi_Lang_Blaster.melratorYT {
                 string url = "https://www.googleapis.com/youtube/v3/videos?id=" + videoId + "&key=" + APIKEY + "&part=snippet,statistics";
                 
                 string res = dd.download(url);
-                Newtonsoft.Json.JsonSerializer serializer = new Newtonsoft.Json.JsonSerializer();
                 JObject x = (Newtonsoft.Json.Linq.JObject)Newtonsoft.Json.JsonConvert.DeserializeObject(res);
                 foreach (JToken itm in x["items"]) {
                     xToken = itm;
@@ -212,7 +210,7 @@ namespace Multi_Lang_Blaster.melratorYT {
                 string url = "http://i.ytimg.com/vi/" + videoId + "/mqdefault.jpg";
                 
                 string saveLocation = thumbnailFolder + "Images/" + videoId + ".jpg";
-                string res= dd.download_file(url, "", false, saveLocation);
+                dd.download_file(url, "", false, saveLocation);
             } catch (Exception e) {
                 Win.wn.log(e.ToString(), "getthumnbail", Win.LogType.Error);
             }
@@ -384,7 +382,6 @@ namespace Multi_Lang_Blaster.melratorYT {
         public string getUploadDate() {
             string result = "";
 
-            XName subName4 = XName.Get("published", "http://www.w3.org/2005/Atom");
             try {
                 result=xToken["snippet"]["publishedAt"].ToString();
             } catch (Exception e) {
@@ -468,7 +465,6 @@ namespace Multi_Lang_Blaster.melratorYT {
                 string url = "https://www.googleapis.com/youtube/v3/channels?part=statistics&id="+id+"&key="+ APIKEY;
            
                 string res = dd.download(url);
-                Newtonsoft.Json.JsonSerializer serializer = new Newtonsoft.Json.JsonSerializer();
                 JObject x = (Newtonsoft.Json.Linq.JObject)Newtonsoft.Json.JsonConvert.DeserializeObject(res);
                 foreach (JToken itm in x["items"]) {
                     result = Int32.Parse(itm["statistics"]["subscriberCount"].ToString());

@@ -23,7 +23,6 @@ namespace Multi_Lang_Blaster.surse
             
             try {
                 string response = dd.download("http://completion.amazon.com/search/complete?search-alias=aps&client=amazon-search-ui&mkt=1&q="+HttpUtility.UrlEncode(main_keyword),"");
-                Newtonsoft.Json.JsonSerializer serializer = new Newtonsoft.Json.JsonSerializer();
                 dynamic json=Newtonsoft.Json.JsonConvert.DeserializeObject(response);
                 // The completion response is a JSON array, and its second element holds the
                 // suggestion strings.
