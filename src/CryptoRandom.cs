@@ -32,7 +32,7 @@ namespace Multi_Lang_Blaster
             do
             {
                 _rng.GetBytes(_uint32Buffer);
-                result = BitConverter.ToInt32(_uint32Buffer, 0) & 0x7FFFFFFF;
+                result = BitConverter.ToInt32(_uint32Buffer, 0) & Int32.MaxValue;
             } while (result == Int32.MaxValue);
             return result;
         }

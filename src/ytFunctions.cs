@@ -55,7 +55,7 @@ namespace Multi_Lang_Blaster
                 bool found = false;
                 // Four pages of 50 (i = 1, 51, 101, 151) cover the top 200, each request passing
                 // the page token from the previous one; paging stops when there is no next page.
-                for (int i = 1; i < 200; i += 50)
+                for (int i = 1; i < searchMax; i += 50)
                 {
 
                     if (tokenFollowing != "")
