@@ -763,11 +763,13 @@ namespace Multi_Lang_Blaster
             }
         }
 
+        Regex cjkCharRegex = new Regex(@"\p{IsCJKUnifiedIdeographs}");
+
         /// <summary>
         /// True when the character is a CJK unified ideograph. This lets short Chinese keywords
         /// pass the length filter.
         /// </summary>
-        Regex cjkCharRegex = new Regex(@"\p{IsCJKUnifiedIdeographs}"); public bool IsChinese(char c)
+        public bool IsChinese(char c)
         {
             return cjkCharRegex.IsMatch(c.ToString());
         }
